@@ -1,0 +1,8 @@
+using System;
+
+namespace BrimerelFisher.Xcalibur.AppLibManager
+{
+    internal class AppStoreDownloadedEventArgs : EventArgs
+    {
+    }
+}

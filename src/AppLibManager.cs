@@ -221,7 +221,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         }
 
 
-        public void InitCritical(ISystemModel model) { }
+        public void InitCritical(ISystemModel model) { LoadAppStore(); }
 
         public Task InitNonCritical(ISystemModel model)
         {

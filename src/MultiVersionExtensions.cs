@@ -26,7 +26,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             for (int i = 0; i < versionString.Length; i++)
             {
                 string[] removedSpaces = versionString[i].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
-                string last = removedSpaces.First();
+                string last = removedSpaces.Last();
                 finalVersionStrings[i] = last;
             }
 
@@ -47,7 +47,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                 if (!string.IsNullOrWhiteSpace(versionString[i]))
                 {
                     string[] removedSpaces = versionString[i].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
-                    string last = removedSpaces.First();
+                    string last = removedSpaces.Last();
                     finalVersionStrings.Add(last);
                 }
             }

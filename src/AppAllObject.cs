@@ -115,9 +115,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             {
                 foreach (var restoreName in restoreNames)
                 {
-                    // Substring match, not equality: "Browser" hides both "Quan Browser" and
-                    // "Library Browser", and an empty restore name hides every item.
-                    if (appLibBaseInfo.Name.Contains(restoreName))
+                    // The whole composed name, blanks at its ends aside: "Browser" hides neither
+                    // "Quan Browser" nor "Library Browser".
+                    if (appLibBaseInfo.Name.Trim() == restoreName.Trim())
                     {
                         appLibBaseInfo.ShowIt = false;
                         break;

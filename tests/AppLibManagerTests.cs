@@ -90,7 +90,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager.Tests
         {
             var manager = Start();
 
-            var tab = manager.GetCustomAppBaseInfo(5, "Mine", new[] {"Quan"}.ToList(), new[] {"Notes"}.ToList());
+            var tab = manager.GetCustomAppBaseInfo(5, "Mine", new[] {"Quan Browser", "Browser", ""}.ToList(), new[] {"Application Notes", "Knowledge"}.ToList());
 
             Assert.Equal(new object[] {5, "Mine"}, new object[] {tab.Id, tab.Name});
             Assert.Equal(new[] {"32874"}, tab.AppLibBaseInfos.Where(x => !x.ShowIt).Select(x => x.Id));

@@ -50,6 +50,10 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                     string last = removedSpaces.Last();
                     finalVersionStrings.Add(last);
                 }
+                else
+                {
+                    finalVersionStrings.Add(null);
+                }
             }
             return GetLatestVersionIndex(finalVersionStrings);
         }
@@ -66,9 +70,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var split = new[] {"."};
             for (int i = 0; i < strings.Count; i++)
             {
-                var versionArray = strings[i].Split(split, StringSplitOptions.RemoveEmptyEntries);
-                version1[i] = versionArray[0];
-                version2[i] = versionArray[1];
+                var versionArray = strings[i]?.Split(split, StringSplitOptions.RemoveEmptyEntries);
+                version1[i] = versionArray?[0];
+                version2[i] = versionArray?[1];
             }
 
             var biggestVersion1 = -1;
@@ -76,6 +80,11 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var index = 0;
             for (var i = 0; i < version1.Length; i++)
             {
+                if (version1[i] == null)
+                {
+                    continue;
+                }
+
                 var v1 = Convert.ToInt16(version1[i]);
                 var v2 = Convert.ToInt16(version2[i]);
                 if (v1 > biggestVersion1)

@@ -24,5 +24,11 @@ namespace BrimerelFisher.Xcalibur.AppLibManager.Tests
             Assert.Equal(expected, versions.LatestVersionIndex());
             Assert.Equal(expected, new List<string>(versions).LatestVersionIndex());
         }
+
+        [Fact]
+        public void LatestVersionIndexOfAListCountsItsBlankEntries()
+        {
+            Assert.Equal(2, new List<string> {"1.0.0.0", " ", "2.0.0.0"}.LatestVersionIndex());
+        }
     }
 }

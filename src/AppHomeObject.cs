@@ -97,7 +97,11 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
 
             if (_registryData.IsLcDirectControlInstalled())
             {
-                HomeAppInfos.AppLibInfoList.Add(GetLcDirectControl());
+                var lcDirectControl = GetLcDirectControl();
+                if (lcDirectControl != null)
+                {
+                    HomeAppInfos.AppLibInfoList.Add(lcDirectControl);
+                }
             }
 
             var innerSeqSetupChildren = new List<AppExpanderItem>();
@@ -188,7 +192,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var path = GetLcDirectControlPath();
             var lcDirectControlApp = GetLcDirectControlExePath();
             // Path.Combine throws if either registry value holds characters not allowed in a path.
-            // With both values empty it returns empty, giving a blank AppLibInfo.
+            // With both values empty it returns empty, and there is no program to add.
             var xcaliburLc = Path.Combine(path, lcDirectControlApp);
             var innerLcDirectControlSeqChildren = new List<AppExpanderItem>();
             if (!string.IsNullOrEmpty(xcaliburLc))
@@ -196,7 +200,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                 // Added hidden by default, so a tab must show it explicitly.
                 return new AppLibInfo { Tag = "340003", DisplayName = "LC Direct Control", IconPath = "img/lcQuan.png", ApplicationPath = xcaliburLc, AppExpanderItemList = innerLcDirectControlSeqChildren, IsShow = false };
             }
-            return new AppLibInfo();
+            return null;
         }
 
         private string GetLcDirectControlPath()
@@ -205,11 +209,12 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
 
             try
             {
-                var rootKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Brimerel\ALVIRIO Xcalibur");
-
-                if (rootKey != null)
+                using (var rootKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Brimerel\ALVIRIO Xcalibur"))
                 {
-                    path = rootKey.GetValue("InstallFolder")?.ToString() ?? string.Empty;
+                    if (rootKey != null)
+                    {
+                        path = rootKey.GetValue("InstallFolder")?.ToString() ?? string.Empty;
+                    }
                 }
             }
             catch
@@ -225,11 +230,12 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var exePath = string.Empty;
             try
             {
-                var appKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Daltelix\Xcalibur\Devices\AlvirioXcalibur");
-
-                if (appKey != null)
+                using (var appKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Daltelix\Xcalibur\Devices\AlvirioXcalibur"))
                 {
-                    exePath = appKey.GetValue("DirectControlApp")?.ToString() ?? string.Empty;
+                    if (appKey != null)
+                    {
+                        exePath = appKey.GetValue("DirectControlApp")?.ToString() ?? string.Empty;
+                    }
                 }
             }
             catch

@@ -51,6 +51,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                 request.Credentials = new NetworkCredential("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
                 var response = (FtpWebResponse) request.GetResponse();
                 var lastModified = response.LastModified;
+                response.Close();
                 if (!File.Exists(file))
                 {
                     //Need to download and extract.

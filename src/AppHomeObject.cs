@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
+using BrimerelFisher.UXLibrary.Common.Logging;
 using BrimerelFisher.Xcalibur.AppLibrary;
 using BrimerelFisher.Xcalibur.Localization;
 using BrimerelFisher.Xcalibur.Service.Contract;
@@ -19,9 +20,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         private readonly ISecurityCheckProvider _securityCheckProvider;
         private readonly IRegistryData _registryData;
         private List<AppStoreInfo> _appStoreInfos;
-        private readonly UXLibrary.Common.Logging.ILogger _logger = null;
+        private readonly ILogger _logger;
 
-        public AppHomeObject(ISecurityCheckProvider securityCheckProvider, IRegistryData registryData, UXLibrary.Common.Logging.ILogger logger)
+        public AppHomeObject(ISecurityCheckProvider securityCheckProvider, IRegistryData registryData, ILogger logger)
         {
             _logger = logger;
             _securityCheckProvider = securityCheckProvider;
@@ -43,8 +44,8 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             // folder from; the name match ignores case.
             if (_appHomeSource != null)
             {
-                var xcaliburEntriesCount = _appHomeSource.AppLibInfoList.FirstOrDefault(x => x.Name.ToLower() == "xcalibur");
-                if (xcaliburEntriesCount == null)
+                var xcaliburEntry = _appHomeSource.AppLibInfoList.FirstOrDefault(x => x.Name.ToLower() == "xcalibur");
+                if (xcaliburEntry == null)
                     _appHomeSource.AppLibInfoList.Add(new AppLibInfo { Name = "Xcalibur", ApplicationPath = homePagePath });
 
             }
@@ -60,28 +61,27 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         {
             get
             {
-                var freeStyleLib = _appHomeSource.AppLibInfoList.FirstOrDefault((x => x.Name == "FreeStyle"));
-                var lastMethodRun = freeStyleLib?.ApplicationPath;
+                var freeStyleLib = _appHomeSource.AppLibInfoList.FirstOrDefault(x => x.Name == "FreeStyle");
+                var freeStylePath = freeStyleLib?.ApplicationPath;
                 // Quoted exe followed by a quoted "{0}" placeholder, e.g.
                 // "C:\x\FreeStyle.exe""{0}", which is filled in with a format call later.
-                var lastMethodRunLabel = "\"" + lastMethodRun + "\"\"{0}\"";
+                var freeStylePathLabel = "\"" + freeStylePath + "\"\"{0}\"";
                 var items = new List<AppExpanderItem>
                 {
-                    new AppExpanderItem {Id = "59485", Name = "Last acquired raw file", ApplicationPath = lastMethodRunLabel},
-                    new AppExpanderItem {Id = "59486", Name = "Sequence in progress", ApplicationPath = lastMethodRunLabel},
-                    new AppExpanderItem {Id = "59487", Name = "Last sequence completed", ApplicationPath = lastMethodRunLabel}
+                    new AppExpanderItem {Id = "59485", Name = "Last acquired raw file", ApplicationPath = freeStylePathLabel},
+                    new AppExpanderItem {Id = "59486", Name = "Sequence in progress", ApplicationPath = freeStylePathLabel},
+                    new AppExpanderItem {Id = "59487", Name = "Last sequence completed", ApplicationPath = freeStylePathLabel}
                 };
 
-                var newQualitativeBrowser = new AppLibInfo
+                return new AppLibInfo
                 {
                     Tag = "32915",
                     DisplayName = "FreeStyle",
                     IconPath = "img/freeStyle.png",
                     Name = "FreeStyle",
-                    ApplicationPath = lastMethodRun,
+                    ApplicationPath = freeStylePath,
                     AppExpanderItemList = items,
                 };
-                return newQualitativeBrowser;
             }
         }
 
@@ -104,10 +104,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                 }
             }
 
-            var innerSeqSetupChildren = new List<AppExpanderItem>();
             // The Sequence Setup item has no ApplicationPath. The later Gates Head and AcquireX
             // setup steps find it by tag and label, so changing either one breaks them.
-            HomeAppInfos.AppLibInfoList.Add(new AppLibInfo { Tag = SequenceSetupId, DisplayName = SequenceSetupLabel, IconPath = "img/sequenceSetup.png", AppExpanderItemList = innerSeqSetupChildren });
+            HomeAppInfos.AppLibInfoList.Add(new AppLibInfo { Tag = SequenceSetupId, DisplayName = SequenceSetupLabel, IconPath = "img/sequenceSetup.png", AppExpanderItemList = new List<AppExpanderItem>() });
 
             string procSetupPath = Path.Combine(xcaliburPath, "ProcSetup.exe");
             HomeAppInfos.AppLibInfoList.Add(new AppLibInfo { Tag = "7332", DisplayName = "Processing Setup", IconPath = "img/processingSetup.png", ApplicationPath = procSetupPath, Alias = "Legacy", AppExpanderItemList = new List<AppExpanderItem>() });
@@ -193,12 +192,11 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var lcDirectControlApp = GetLcDirectControlExePath();
             // Path.Combine throws if either registry value holds characters not allowed in a path.
             // With both values empty it returns empty, and there is no program to add.
-            var xcaliburLc = Path.Combine(path, lcDirectControlApp);
-            var innerLcDirectControlSeqChildren = new List<AppExpanderItem>();
-            if (!string.IsNullOrEmpty(xcaliburLc))
+            var applicationPath = Path.Combine(path, lcDirectControlApp);
+            if (!string.IsNullOrEmpty(applicationPath))
             {
                 // Added hidden by default, so a tab must show it explicitly.
-                return new AppLibInfo { Tag = "340003", DisplayName = "LC Direct Control", IconPath = "img/lcQuan.png", ApplicationPath = xcaliburLc, AppExpanderItemList = innerLcDirectControlSeqChildren, IsShow = false };
+                return new AppLibInfo { Tag = "340003", DisplayName = "LC Direct Control", IconPath = "img/lcQuan.png", ApplicationPath = applicationPath, AppExpanderItemList = new List<AppExpanderItem>(), IsShow = false };
             }
             return null;
         }
@@ -251,14 +249,14 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         /// </summary>
         public void SetUpGatesHeadChevron()
         {
-            var lastMethodRunLabel = "\"" + Path.Combine(GetXcaliburPath(), "InstSetup.exe") + "\"\"{0}\"";
-            var instrumentDescriptionItem = HomeAppInfos.AppLibInfoList.FirstOrDefault(x => x.Tag.Equals(InstrumentSetupId));
-            if ((instrumentDescriptionItem != null && (instrumentDescriptionItem.DisplayName.Equals(InstrumentSetupLabel))))
+            var instrumentSetupPathLabel = "\"" + Path.Combine(GetXcaliburPath(), "InstSetup.exe") + "\"\"{0}\"";
+            var instrumentSetupItem = HomeAppInfos.AppLibInfoList.FirstOrDefault(x => x.Tag.Equals(InstrumentSetupId));
+            if (instrumentSetupItem != null && instrumentSetupItem.DisplayName.Equals(InstrumentSetupLabel))
             {
-                instrumentDescriptionItem.AppExpanderItemList.Add(new AppExpanderItem { Id = "32886", Name = "Create method with " + DialogStrings.GhCardDisplayName, ApplicationPath = lastMethodRunLabel });
+                instrumentSetupItem.AppExpanderItemList.Add(new AppExpanderItem { Id = "32886", Name = "Create method with " + DialogStrings.GhCardDisplayName, ApplicationPath = instrumentSetupPathLabel });
             }
             var sequenceSetupItem = HomeAppInfos.AppLibInfoList.FirstOrDefault(x => x.Tag.Equals(SequenceSetupId));
-            if ((sequenceSetupItem != null && (sequenceSetupItem.DisplayName.Equals(SequenceSetupLabel))))
+            if (sequenceSetupItem != null && sequenceSetupItem.DisplayName.Equals(SequenceSetupLabel))
             {
                 sequenceSetupItem.AppExpanderItemList.Add(new AppExpanderItem { Id = "32846", Name = "Create sequence with " + DialogStrings.GhCardDisplayName, ApplicationPath = "EasyCardSequence" });
             }
@@ -270,11 +268,11 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             // appended at the end.
             if (_registryData.IsAcquireXDriverInstalled() && ShowAutoMsIcon(_securityCheckProvider))
             {
-                var isMsAcquisitionInstalled = -1;
+                var sequenceSetupIndex = -1;
                 var sequenceSetupItem = HomeAppInfos.AppLibInfoList.FirstOrDefault(x => x.Tag.Equals(SequenceSetupId));
-                if ((sequenceSetupItem != null && (sequenceSetupItem.DisplayName.Equals(SequenceSetupLabel))))
+                if (sequenceSetupItem != null && sequenceSetupItem.DisplayName.Equals(SequenceSetupLabel))
                 {
-                    isMsAcquisitionInstalled = HomeAppInfos.AppLibInfoList.IndexOf(sequenceSetupItem);
+                    sequenceSetupIndex = HomeAppInfos.AppLibInfoList.IndexOf(sequenceSetupItem);
                 }
                 var msAcquisition = new AppLibInfo
                 {
@@ -287,9 +285,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                         new AppExpanderItem {Id = "32842", Name = "Open experiment"}
                     }
                 };
-                if (isMsAcquisitionInstalled >= 0)
+                if (sequenceSetupIndex >= 0)
                 {
-                    HomeAppInfos.AppLibInfoList.Insert(isMsAcquisitionInstalled + 1, msAcquisition);
+                    HomeAppInfos.AppLibInfoList.Insert(sequenceSetupIndex + 1, msAcquisition);
                 }
                 else
                 {
@@ -301,10 +299,10 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         private AppLibInfo GetInstrumentSetup(string xcaliburPath)
         {
             var instrumentSetupPath = Path.Combine(xcaliburPath, "InstSetup.exe");
-            var lastMethodRunLabel = "\"" + instrumentSetupPath + "\"\"{0}\"";
-            var innerInsSetupChildren = new List<AppExpanderItem>
+            var instrumentSetupPathLabel = "\"" + instrumentSetupPath + "\"\"{0}\"";
+            var instrumentSetupChildren = new List<AppExpanderItem>
             {
-                new AppExpanderItem {Id = "32885", Name = "Last used method", ApplicationPath = lastMethodRunLabel},
+                new AppExpanderItem {Id = "32885", Name = "Last used method", ApplicationPath = instrumentSetupPathLabel},
             };
 
             return new AppLibInfo
@@ -313,7 +311,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                 DisplayName = InstrumentSetupLabel,
                 IconPath = "img/instrumentSetup.png",
                 ApplicationPath = instrumentSetupPath,
-                AppExpanderItemList = innerInsSetupChildren
+                AppExpanderItemList = instrumentSetupChildren
             };
         }
 

@@ -31,16 +31,16 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
 
             // Legacy home apps
             var legacyHomeApps = new List<AppLibInfo>();
-            legacyHomeApps.AddRange(appHomeObject.HomeAppInfos.AppLibInfoList.FindAll(x => x.IsLegacy()).ToList());
+            legacyHomeApps.AddRange(appHomeObject.HomeAppInfos.AppLibInfoList.FindAll(x => x.IsLegacy()));
 
             // Add installed apps that are not tngapps
             legacyHomeApps.AddRange(appLibObject.AppLibInfos.AppLibInfoList.FindAll(x => x.IsInstalledApp() && !x.IsTngIcsw()));
 
             // Sort these apps alphabetically
-            List<AppLibInfo> unSortedLanpApps = legacyHomeApps.OrderBy(x => x.DisplayName).ToList();
+            List<AppLibInfo> sortedLegacyApps = legacyHomeApps.OrderBy(x => x.DisplayName).ToList();
 
             // Add them after tngapps and non-legacy home apps
-            _appAllInfos.AddRange(unSortedLanpApps);
+            _appAllInfos.AddRange(sortedLegacyApps);
 
             // sorted weblinks alphabetically
             _appWebLinkInfos.AddRange(appLibObject.AppLibInfos.AppLibInfoList.FindAll(x => x.IsWebLink()).OrderBy(x => x.DisplayName).ToList());
@@ -63,27 +63,25 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var appWebBaseInfos = GetAppInfoList(_appWebLinkInfos);
             // Hiding runs after the lists are built because matching is done on the composed
             // "DisplayName DisplayReleaseMain" name.
-            GetAppInfoList(appLibBaseInfos, libRestoreNames);
-            GetAppInfoList(appWebBaseInfos, webRestoreNames);
-            var appCustomBaseInfo = new AppBaseInfo { Id = tabId, Name = tabName, AppLibBaseInfos = appLibBaseInfos, AppWebBaseInfos = appWebBaseInfos };
-            return appCustomBaseInfo;
+            HideRestoreNames(appLibBaseInfos, libRestoreNames);
+            HideRestoreNames(appWebBaseInfos, webRestoreNames);
+            return new AppBaseInfo { Id = tabId, Name = tabName, AppLibBaseInfos = appLibBaseInfos, AppWebBaseInfos = appWebBaseInfos };
         }
 
         private AppBaseInfo GetAppBaseInfo()
         {
             var appLibBaseInfos = GetAppInfoList(_appAllInfos);
             var appWebBaseInfos = GetAppInfoList(_appWebLinkInfos);
-            var appBaseInfo = new AppBaseInfo { Id = 0,AppLibBaseInfos = appLibBaseInfos, AppWebBaseInfos = appWebBaseInfos };
-            return appBaseInfo;
+            return new AppBaseInfo { Id = 0, AppLibBaseInfos = appLibBaseInfos, AppWebBaseInfos = appWebBaseInfos };
         }
 
         /// <summary>
         /// Projects each entry into a new AppLibBaseInfo, keeping input order; a null
         /// AppExpanderItemList would throw here.
         /// </summary>
-        private List<AppLibBaseInfo> GetAppInfoList(List<AppLibInfo> appAllInfos)
+        private List<AppLibBaseInfo> GetAppInfoList(List<AppLibInfo> appLibInfos)
         {
-            return appAllInfos.Select(
+            return appLibInfos.Select(
                 x =>
                     new AppLibBaseInfo
                     {
@@ -107,7 +105,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         /// A null restore list leaves everything shown; an empty list does nothing either. Items
         /// are only ever hidden here, never re-shown.
         /// </summary>
-        private void GetAppInfoList(List<AppLibBaseInfo> appInfoList, List<string> restoreNames)
+        private void HideRestoreNames(List<AppLibBaseInfo> appInfoList, List<string> restoreNames)
         {
             if (restoreNames == null)
                 return;

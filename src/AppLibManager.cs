@@ -25,7 +25,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         private readonly ILogger _logger;
         private readonly ISecurityCheckProvider _securityCheckProvider;
         private readonly IRegistryData _registryData;
-        private AppAllObject _allAppObject;
+        private AppAllObject _appAllObject;
         private AppHomeObject _appHomeObject;
         private AppLibObject _appLibObject;
         private EventHandler<AppStoreDownloadedEventArgs> _appStoreDownloadedEventHandler;
@@ -126,10 +126,10 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         /// <param name="tabName"> Expander Name</param>
         /// <param name="libRestoreNames"> Xapp Name</param>
         /// <param name="webRestoreNames"> Web links Name</param>
-        /// <returns> Applicaiton Base Information</returns>
+        /// <returns> Application Base Information</returns>
         public AppBaseInfo GetCustomAppBaseInfo(int tabId, string tabName, List<string> libRestoreNames, List<string> webRestoreNames)
         {
-            return _allAppObject.GetCustomAppBaseInfo(tabId, tabName, libRestoreNames, webRestoreNames);
+            return _appAllObject.GetCustomAppBaseInfo(tabId, tabName, libRestoreNames, webRestoreNames);
         }
 
         /// <summary>
@@ -139,8 +139,8 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         {
             _appHomeObject.SetUpGatesHeadChevron();
             //Update all after Home Applications are setup
-            _allAppObject = new AppAllObject(_appHomeObject, _appLibObject);
-            AppBaseInfo = _allAppObject.AppBaseInfo;
+            _appAllObject = new AppAllObject(_appHomeObject, _appLibObject);
+            AppBaseInfo = _appAllObject.AppBaseInfo;
         }
 
         /// <summary>
@@ -150,8 +150,8 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         {
             _appHomeObject.SetupAcquireXHomePageItems();
             //Update all after Home Applications are setup
-            _allAppObject = new AppAllObject(_appHomeObject, _appLibObject);
-            AppBaseInfo = _allAppObject.AppBaseInfo;
+            _appAllObject = new AppAllObject(_appHomeObject, _appLibObject);
+            AppBaseInfo = _appAllObject.AppBaseInfo;
         }
 
         private void AppStoreDownloaded(object sender, AppStoreDownloadedEventArgs e)
@@ -181,7 +181,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             var appStoreObject = new AppStoreObject();
             appStoreObject.Load(0);
 
-            //Initialize SLib Manager
+            //Initialize App Library
             _appLibObject = new AppLibObject(appStoreObject.AppStoreInfos.AppLibMenuList, _logger);
             _appLibObject.UpdateAll();
             appStoreObject.Update(_appLibObject.AppLibInfos);
@@ -191,8 +191,8 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             _appHomeObject = new AppHomeObject(_securityCheckProvider, _registryData, _logger);
             _appHomeObject.Load(0);
 
-            _allAppObject = new AppAllObject(_appHomeObject, _appLibObject);
-            AppBaseInfo = _allAppObject.AppBaseInfo;
+            _appAllObject = new AppAllObject(_appHomeObject, _appLibObject);
+            AppBaseInfo = _appAllObject.AppBaseInfo;
 
             _logger.LogInformation("AppStore end");
         }

@@ -39,7 +39,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         /// <param name="tabName"> Expander Name</param>
         /// <param name="libRestoreNames"> Xapp Name</param>
         /// <param name="webRestoreNames"> Web links Name</param>
-        /// <returns> Applicaiton Base Information</returns>
+        /// <returns> Application Base Information</returns>
         AppBaseInfo GetCustomAppBaseInfo(int tabId, string tabName, List<string> libRestoreNames, List<string> webRestoreNames);
 
         /// <summary>

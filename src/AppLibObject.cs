@@ -50,9 +50,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
 
         private void SetUpgradeCount(List<AppStoreInfo> appStoreInfos)
         {
-            var appStoreFamilies = appStoreInfos.FindAll(x => !string.IsNullOrEmpty(x.Description) && !string.IsNullOrEmpty(x.DisplayName)).ToList();
+            var appStoreFamilies = appStoreInfos.FindAll(x => !string.IsNullOrEmpty(x.Description) && !string.IsNullOrEmpty(x.DisplayName));
 
-            var upgradeSoftware = AppLibInfos.AppLibInfoList.FindAll(x => x.NeedUpgrade).ToList();
+            var upgradeSoftware = AppLibInfos.AppLibInfoList.FindAll(x => x.NeedUpgrade);
 
             AppLibInfos.UpgradeCount = upgradeSoftware.Select(upgrade => appStoreFamilies.FirstOrDefault(x => x.DisplayName.Equals(upgrade.DisplayName))).Count(appStoreInfo => appStoreInfo != null);
         }
@@ -70,17 +70,17 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                 if (appLibInfoList.Find(x => x.DisplayName.Equals(appInfo.DisplayName)) == null &&
                     (!appInfo.IsChild || AppLibInfos.AppLibInfoList.Any(x => !string.IsNullOrEmpty(x.ChildName) && x.ChildName.Equals(appInfo.Name))))
                 {
-                    var appLibInfo = AppLibInfos.AppLibInfoList.FindAll(x => x.DisplayName.Equals(appInfo.DisplayName));
+                    var sameNameInfos = AppLibInfos.AppLibInfoList.FindAll(x => x.DisplayName.Equals(appInfo.DisplayName));
                     int index = 0;
-                    if (appLibInfo.Count >= 1)
+                    if (sameNameInfos.Count >= 1)
                     {
-                        if (appLibInfo.Count > 1)
+                        if (sameNameInfos.Count > 1)
                         {
-                            index = appLibInfo.Select(versions => (versions.VersionIdentifier))
-                                              .ToList().LatestVersionIndex();
+                            index = sameNameInfos.Select(x => x.VersionIdentifier)
+                                                 .ToList().LatestVersionIndex();
                         }
                        
-                        appLibInfoList.Add(appLibInfo[index]);
+                        appLibInfoList.Add(sameNameInfos[index]);
                     }
                 }
             }

@@ -106,15 +106,15 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         {
             logger.LogInformation("ftp download begin");
             File.Delete(downloadTo);
-            using (var wClient = new WebClient())
+            using (var webClient = new WebClient())
             {
-                wClient.Credentials = new NetworkCredential("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
-                wClient.DownloadFile("ftp://downloads.appstore.example/appstore/AppStoreUpdates2.EXE", downloadTo);
+                webClient.Credentials = new NetworkCredential("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
+                webClient.DownloadFile("ftp://downloads.appstore.example/appstore/AppStoreUpdates2.EXE", downloadTo);
             }
 
             if (File.Exists(downloadTo))
             {
-                var pProcess = new Process
+                var process = new Process
                 {
                     StartInfo =
                     {
@@ -123,9 +123,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                         Arguments = "/t:" + dataFolderPath + " /q:a"
                     }
                 };
-                pProcess.Start();
-                pProcess.WaitForExit();
-                pProcess.Close();
+                process.Start();
+                process.WaitForExit();
+                process.Close();
             }
 
             UpdateAppStore(logger, dataFolderPath, imgFolderPath);
@@ -133,9 +133,9 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
 
         private static void UpdateAppStore(ILogger logger, string dataFolderPath, string imgFolderPath)
         {
-            foreach (var targetName in Directory.GetFiles(dataFolderPath).Where(productNameExtensions => !productNameExtensions.EndsWith(".xml")))
+            foreach (var sourceName in Directory.GetFiles(dataFolderPath).Where(filePath => !filePath.EndsWith(".xml")))
             {
-                var fileName = Path.GetFileName(targetName);
+                var fileName = Path.GetFileName(sourceName);
                 if (!string.IsNullOrEmpty(fileName))
                 {
                     string destName = Path.Combine(imgFolderPath, fileName);
@@ -146,7 +146,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
                             File.Delete(destName);
                         }
 
-                        File.Move(targetName, destName);
+                        File.Move(sourceName, destName);
                     }
                     catch (Exception e)
                     {

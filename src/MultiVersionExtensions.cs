@@ -7,7 +7,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
     public static class MultiVersionExtensions
     {
         /// <summary>
-        ///     Find version in descending order
+        ///     Finds the index of the latest version
         /// </summary>
         /// <param name="versionString">
         ///     Sample: "Md 3, 1.0.0.15", "5.0 SP1, 5.0.10", "5.0 SP1, 5.0.15.10", "3.0 SP1, 3.0.10",
@@ -25,9 +25,8 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             string[] finalVersionStrings = new string[versionString.Length];
             for (int i = 0; i < versionString.Length; i++)
             {
-                string[] removedSpaces = versionString[i].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
-                string last = removedSpaces.Last();
-                finalVersionStrings[i] = last;
+                string[] words = versionString[i].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
+                finalVersionStrings[i] = words.Last();
             }
 
             return GetLatestVersionIndex(finalVersionStrings);
@@ -46,9 +45,8 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             {
                 if (!string.IsNullOrWhiteSpace(versionString[i]))
                 {
-                    string[] removedSpaces = versionString[i].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
-                    string last = removedSpaces.Last();
-                    finalVersionStrings.Add(last);
+                    string[] words = versionString[i].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
+                    finalVersionStrings.Add(words.Last());
                 }
                 else
                 {
@@ -58,45 +56,45 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             return GetLatestVersionIndex(finalVersionStrings);
         }
 
-        private static int GetLatestVersionIndex(IList<string> strings)
+        private static int GetLatestVersionIndex(IList<string> versions)
         {
-            if (strings.Count <= 0)
+            if (versions.Count <= 0)
             {
                 return 0;
             }
 
-            var version1 = new string[strings.Count];
-            var version2 = new string[strings.Count];
+            var majorVersions = new string[versions.Count];
+            var minorVersions = new string[versions.Count];
             var split = new[] {"."};
-            for (int i = 0; i < strings.Count; i++)
+            for (int i = 0; i < versions.Count; i++)
             {
-                var versionArray = strings[i]?.Split(split, StringSplitOptions.RemoveEmptyEntries);
-                version1[i] = versionArray?[0];
-                version2[i] = versionArray?[1];
+                var versionArray = versions[i]?.Split(split, StringSplitOptions.RemoveEmptyEntries);
+                majorVersions[i] = versionArray?[0];
+                minorVersions[i] = versionArray?[1];
             }
 
-            var biggestVersion1 = -1;
-            var biggestVersion2 = -1;
+            var biggestMajor = -1;
+            var biggestMinor = -1;
             var index = 0;
-            for (var i = 0; i < version1.Length; i++)
+            for (var i = 0; i < majorVersions.Length; i++)
             {
-                if (version1[i] == null)
+                if (majorVersions[i] == null)
                 {
                     continue;
                 }
 
-                var v1 = Convert.ToInt16(version1[i]);
-                var v2 = Convert.ToInt16(version2[i]);
-                if (v1 > biggestVersion1)
+                var major = Convert.ToInt16(majorVersions[i]);
+                var minor = Convert.ToInt16(minorVersions[i]);
+                if (major > biggestMajor)
                 {
                     index = i;
-                    biggestVersion1 = v1;
-                    biggestVersion2 = v2;
+                    biggestMajor = major;
+                    biggestMinor = minor;
                 }
-                else if (v1 == biggestVersion1 && v2 > biggestVersion2)
+                else if (major == biggestMajor && minor > biggestMinor)
                 {
                     index = i;
-                    biggestVersion2 = v2;
+                    biggestMinor = minor;
                 }
             }
 

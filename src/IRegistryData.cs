@@ -28,12 +28,12 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         string GetReleaseIdentifier(RegistryKey subkey, string softwareString, out RegistryKey productRegistryKey, out RegistryKey versionKey);
 
         /// <summary>
-        /// The index selects an entry of stringArray, and the product name and opened subkey come
+        /// The index selects an entry of productNames, and the product name and opened subkey come
         /// back through out parameters.
         /// </summary>
-        string GetSoftwareString(string regTopKeyString, int index, string[] stringArray, out string productName, out RegistryKey subkey);
+        string GetSoftwareString(string regTopKeyString, int index, string[] productNames, out string productName, out RegistryKey subkey);
 
-        AppLibInfo ReadApplicationNode(string type, string productName, string buildVersion, string versionString, RegistryKey productRegistrykey, RegistryKey productVersionKey, AppStoreInfo appStoreInfo);
+        AppLibInfo ReadApplicationNode(string type, string productName, string buildVersion, string versionString, RegistryKey productRegistryKey, RegistryKey productVersionKey, AppStoreInfo appStoreInfo);
 
         void ReadReleaseNode(string productName, ReleaseInfo productDetail, RegistryKey minorVersionKey);
 
@@ -51,7 +51,7 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
         /// <summary>
         /// The product category and latest build number come from the caller.
         /// </summary>
-        void ReadProductNode(string productName, string softwareString, string releaseIdentifier, SoftwareType.Category productCategory, string latestBuildNumber, Microsoft.Win32.RegistryKey productRegistryKey, RegistryKey versionKey, AppStoreInfo appStoreInfo);
+        void ReadProductNode(string productName, string softwareString, string releaseIdentifier, SoftwareType.Category productCategory, string latestBuildNumber, RegistryKey productRegistryKey, RegistryKey versionKey, AppStoreInfo appStoreInfo);
 
         bool IsAcquireXDriverInstalled();
 

@@ -129,17 +129,17 @@ namespace BrimerelFisher.Xcalibur.AppLibManager
             return releaseIdentifier;
         }
 
-        public string GetSoftwareString(string regTopKeyString, int index, string[] stringArray, out string productName, out RegistryKey subkey)
+        public string GetSoftwareString(string regTopKeyString, int index, string[] productNames, out string productName, out RegistryKey subkey)
         {
-            productName = stringArray[index];
+            productName = productNames[index];
             var softwareString = regTopKeyString + "\\" + productName;
             subkey = Registry.LocalMachine.OpenSubKey(softwareString);
             return softwareString;
         }
 
-        public AppLibInfo ReadApplicationNode(string type, string productName, string buildVersion, string versionString, RegistryKey productRegistrykey, RegistryKey productVersionKey, AppStoreInfo appStoreInfo)
+        public AppLibInfo ReadApplicationNode(string type, string productName, string buildVersion, string versionString, RegistryKey productRegistryKey, RegistryKey productVersionKey, AppStoreInfo appStoreInfo)
         {
-            var appLibInfo = CreateProductInfoNode(type, productName, productRegistrykey, productVersionKey, buildVersion, versionString, appStoreInfo);
+            var appLibInfo = CreateProductInfoNode(type, productName, productRegistryKey, productVersionKey, buildVersion, versionString, appStoreInfo);
             _logger?.LogInformation($"{productName} {versionString} ({buildVersion}) read from {productVersionKey.Name}");
             return appLibInfo;
         }
